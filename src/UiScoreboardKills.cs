@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UiScoreboardKills : UiElement
+{
+    [SerializeField] Text background;
+    [SerializeField] Text foreground;
+
+    /// <summary>
+    /// Writes the same value into both text layers.
+    /// </summary>
+    public override void UpdateDisplay(int value)
+    {
+        foreground.text = string.Empty + value + string.Empty;
+        background.text = string.Empty + value + string.Empty;
+    }
+}
