@@ -12,12 +12,14 @@ public class AmbienceController : MonoBehaviour
         game = GameObject.FindWithTag("GameController").GetComponent<GameController>();
         UpdateAmbientVolume();
 
-        // Clips are set after a one-second timer instead of in Start. Setting a clip does not
-        // start playback.
+        // Clips are set and played after a one-second timer instead of in Start.
         game.TimerFactory.CreateAnonymous(1f, () =>
         {
             foreach (AudioSource source in ambientSources)
+            {
                 source.clip = game.ActiveLocation.AmbientNoise;
+                source.Play();
+            }
         });
     }
 

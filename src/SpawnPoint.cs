@@ -96,9 +96,8 @@ public class SpawnPoint : MonoBehaviour
             reference.name = reference.name + i;
             spawnedObjects.Add(reference);
 
-            // Offset is only ever 0.25 or -0.25, never 1, so this always sets 0.25 and all spawns
-            // share one x.
-            if (offset == 1)
+            // The x offset alternates between 0.25 and -0.25.
+            if (offset == .25f)
             {
                 offset = -.25f;
             }

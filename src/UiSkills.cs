@@ -53,10 +53,10 @@ public class UiSkills : UiElement
 
         selectedAbility = ability;
         selectedAbilityElement = abilityElement;
-        selectedAbilityElement.ChangeColor(selected);
 
         GAME.Audio.PlayOneShot(selectFeedback, GameController.MasterVolume * GameController.SFXVolume);
         UpdateDisplay();
+        selectedAbilityElement.ChangeColor(selected);
     }
 
     public Color EvaluateColor(Ability ability)
