@@ -379,6 +379,7 @@ namespace Tests {
                 Assert.Equal(round, Game.roundCount);
                 if (round < 10) {
                     Assert.Equal(2 * (round + 1), Game.ActiveEnemies.Count);
+                    Assert.Contains(Game.ActiveEnemies, enemy => enemy.transform.position.x < 40f);
                 }
             }
             Assert.True(Get<BoxCollider2D>("Arena Wall West").enabled);
