@@ -390,6 +390,12 @@ namespace Tests {
             Run("hold d 1.6");
             Assert.True(Awake("Kills Counter"));
             Assert.Equal("110", Text("Kills"));
+            Run("hold a 1.6", "hold s 1.5", "wait 0.1");
+            Assert.Contains("The crowd roars", Get<TextMeshProUGUI>("Dialogue Text").text);
+            Run("press mouse0", "wait 0.5");
+            Assert.True(Get<LevelTrigger>("Arena Exit").leaveArena);
+            Run("hold s 2.5", "wait 1");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
             Assert.Empty(Host.Errors);
         }
 
