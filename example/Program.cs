@@ -19,7 +19,9 @@ namespace Example {
             while ((line = Console.In.ReadLine()) != null) {
                 Run(line, Console.Out);
             }
-            Scenes.Materials.Dispose();
+            if (Scenes.Materials != null) {
+                Scenes.Materials.Dispose();
+            }
         }
 
         /// <summary>
