@@ -175,7 +175,6 @@ Guard: Then tell me why I should let you.
             Enemy("Solid", "Grunt", new Vector3(8f, 4f, 0f));
             Ai guard = Enemy("Solid", "Guard", new Vector3(-8f, 1f, 0f));
             Ai survivor = Enemy("Solid", "Survivor", new Vector3(14f, -9f, 0f));
-            survivor.passive = true;
             survivor.gameObject.SetActive(false);
             Enemy("Solid", "Victim", new Vector3(12.5f, -6f, 0f)).passive = true;
 
