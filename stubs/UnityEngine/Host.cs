@@ -88,7 +88,7 @@ public static partial class Host {
     static Dictionary<string, KeyCode> KeyNames() {
         var d = new Dictionary<string, KeyCode>(StringComparer.OrdinalIgnoreCase) {
             ["space"] = KeyCode.Space, ["return"] = KeyCode.Return, ["escape"] = KeyCode.Escape, ["tab"] = KeyCode.Tab,
-            ["backspace"] = KeyCode.Backspace, ["up"] = KeyCode.UpArrow, ["down"] = KeyCode.DownArrow, ["left"] = KeyCode.LeftArrow,
+            ["up"] = KeyCode.UpArrow, ["down"] = KeyCode.DownArrow, ["left"] = KeyCode.LeftArrow,
             ["right"] = KeyCode.RightArrow, ["left shift"] = KeyCode.LeftShift, ["right shift"] = KeyCode.RightShift,
             ["left ctrl"] = KeyCode.LeftControl, ["right ctrl"] = KeyCode.RightControl, ["left alt"] = KeyCode.LeftAlt,
         };
@@ -377,8 +377,6 @@ public static class Time {
     public static float fixedDeltaTime { get; set; } = 0.02f;
     public static float timeScale { get; set; } = 1f;
     public static float time => (float)t;
-    public static float unscaledTime => (float)ut;
-    public static int frameCount => frames;
 }
 
 public static class Input {
@@ -419,7 +417,7 @@ public static class Input {
 }
 
 public enum KeyCode {
-    None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+    None = 0, Tab = 9, Return = 13, Escape = 27, Space = 32,
     Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
     A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
     UpArrow = 273, DownArrow, RightArrow, LeftArrow,
@@ -439,11 +437,6 @@ public static class Resources {
 
 public static class Application {
     public static string persistentDataPath => Directory.CreateDirectory(Host.PersistentDataPath).FullName;
-}
-
-public static class Screen {
-    public static int width => Host.ScreenWidth;
-    public static int height => Host.ScreenHeight;
 }
 
 public static class Debug {

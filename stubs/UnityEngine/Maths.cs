@@ -95,32 +95,6 @@ public struct Quaternion {
         return new(axis.x * s, axis.y * s, axis.z * s, MathF.Cos(h));
     }
 
-    public static Quaternion Euler(float x, float y, float z) =>
-        AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-
-    public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
-
-    public Vector3 eulerAngles {
-        get {
-            float sx = 2f * (w * x - y * z);
-            if (MathF.Abs(sx) > 0.99999f) {
-                float ey = MathF.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z));
-                return Wrap(new Vector3(MathF.Sign(sx) * 90f, ey * Mathf.Rad2Deg, 0f));
-            }
-            return Wrap(new Vector3(MathF.Asin(sx), MathF.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y)),
-                MathF.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z))) * Mathf.Rad2Deg);
-        }
-        set => this = Euler(value);
-    }
-
-    static Vector3 Wrap(Vector3 v) => new(Wrap(v.x), Wrap(v.y), Wrap(v.z));
-
-    static float Wrap(float a) {
-        a %= 360f;
-        if (a < 0f) a += 360f;
-        return a >= 360f ? a - 360f : a;
-    }
-
     public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
     public static float Angle(Quaternion a, Quaternion b) {
@@ -176,7 +150,6 @@ public struct Quaternion {
 
 public static class Mathf {
     public const float PI = MathF.PI, Deg2Rad = PI * 2f / 360f, Rad2Deg = 1f / Deg2Rad;
-    public const float Epsilon = float.Epsilon, Infinity = float.PositiveInfinity;
 
     public static float Sin(float f) => MathF.Sin(f);
     public static float Cos(float f) => MathF.Cos(f);
@@ -193,11 +166,6 @@ public static class Mathf {
     public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
     public static float Clamp01(float v) => Clamp(v, 0f, 1f);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float MoveTowards(float current, float target, float maxDelta) =>
-        Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-    public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-    public static float Sign(float f) => f >= 0f ? 1f : -1f;
-    public static float Round(float f) => MathF.Round(f);
 }
 
 public struct Color {

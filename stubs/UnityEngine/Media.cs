@@ -24,7 +24,6 @@ public class AudioSource : Behaviour {
 
     public void Play() => isPlaying = true;
     public void Pause() => isPlaying = false;
-    public void UnPause() => isPlaying = true;
 
     public void Stop() {
         isPlaying = false;
@@ -45,23 +44,14 @@ public class Animator : Behaviour {
 
 public class Renderer : Component {
     public bool enabled = true;
-    [SerializeField] Material shared;
     Material own;
 
     public Material material {
         get {
-            if (own == null) own = shared != null ? new Material(shared) : new Material(Shader.Find("Sprites/Default"));
+            if (own == null) own = new Material(Shader.Find("Sprites/Default"));
             return own;
         }
         set => own = value;
-    }
-
-    public Material sharedMaterial {
-        get => own != null ? own : shared;
-        set {
-            shared = value;
-            own = null;
-        }
     }
 }
 

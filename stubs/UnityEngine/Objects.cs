@@ -93,7 +93,6 @@ public sealed class GameObject : Object {
         Host.Refresh(this);
     }
 
-    public bool CompareTag(string t) => tag == t;
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
     public Component AddComponent(Type type) {
@@ -156,7 +155,6 @@ public class Component : Object {
     public Transform transform => gameObject.transform;
     public override string name { get => gameObject.name; set => gameObject.name = value; }
     public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-    public bool CompareTag(string t) => gameObject.tag == t;
     public T GetComponent<T>() => gameObject.GetComponent<T>();
     public Component GetComponent(Type type) => gameObject.GetComponent(type);
     public T[] GetComponents<T>() => gameObject.GetComponents<T>();
@@ -181,7 +179,6 @@ public class MonoBehaviour : Behaviour {
     internal bool awoken, onEnabled, started;
 
     public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCo(this, routine);
-    public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 
     public void StopAllCoroutines() {
         foreach (var c in Host.coroutines) if (ReferenceEquals(c.owner, this)) c.done = true;
@@ -206,7 +203,7 @@ public class ScriptableObject : Object {
     }
 }
 
-public sealed class Transform : Component, IEnumerable {
+public sealed class Transform : Component {
     internal Transform par;
     internal readonly List<Transform> kids = new();
 
@@ -218,7 +215,6 @@ public sealed class Transform : Component, IEnumerable {
     public Transform parent { get => par; set => SetParent(value, true); }
     public int childCount => kids.Count;
     public Transform GetChild(int index) => kids[index];
-    public IEnumerator GetEnumerator() => new List<Transform>(kids).GetEnumerator();
 
     public Transform root {
         get {

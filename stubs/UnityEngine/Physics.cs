@@ -43,16 +43,6 @@ public class Collider2D : Behaviour {
     public bool isTrigger;
     public Vector2 offset;
 
-    public Rigidbody2D attachedRigidbody {
-        get {
-            for (var t = transform; (object)t != null; t = t.parent) {
-                var r = t.GetComponent<Rigidbody2D>();
-                if (r != null) return r;
-            }
-            return null;
-        }
-    }
-
     internal Vector2 Center => transform.TransformPoint(offset);
 }
 
@@ -70,7 +60,6 @@ public class Collision2D {
     internal Collision2D(Collider2D other, Collider2D self) { collider = other; otherCollider = self; }
     public Collider2D collider { get; }
     public Collider2D otherCollider { get; }
-    public Rigidbody2D rigidbody => collider.attachedRigidbody;
     public GameObject gameObject => collider.gameObject;
     public Transform transform => collider.gameObject.transform;
 }
