@@ -53,16 +53,16 @@ namespace Example {
                     return;
                 case "hold":
                 case "press":
-                    KeyCode? key = Host.ParseKey(words[0] == "press" ? rest : string.Join(" ", words, 1, words.Length - 2));
+                    KeyCode?[] keys = Array.ConvertAll((words[0] == "press" ? rest : string.Join(" ", words, 1, words.Length - 2)).Split('+'), Host.ParseKey);
                     number = 0f;
-                    if (key == null || (words[0] == "hold" && !float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out number))) break;
-                    Host.SetKey(key.Value, true);
+                    if (Array.Exists(keys, key => key == null) || (words[0] == "hold" && !float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out number))) break;
+                    foreach (KeyCode? key in keys) Host.SetKey(key.Value, true);
                     if (words[0] == "press") {
                         Host.Step();
                     } else {
                         Host.Wait(number);
                     }
-                    Host.SetKey(key.Value, false);
+                    foreach (KeyCode? key in keys) Host.SetKey(key.Value, false);
                     return;
                 case "aim":
                     GameObject target = Host.Find(rest);
@@ -95,18 +95,29 @@ namespace Example {
         }
 
         /// <summary>
-        /// A button by its object's name, or by the text on it (the dialogue's choices).
+        /// A button a player could click, by its object's name, or by the text on it (the dialogue's choices).
         /// </summary>
         static Button FindButton(string name) {
             foreach (GameObject each in Host.SceneObjects) {
                 Button button = each.GetComponent<Button>();
-                if (button == null || !each.activeInHierarchy) continue;
+                if (button == null || !each.activeInHierarchy || !Interactable(each.transform)) continue;
                 if (each.name == name) return button;
                 Text text = each.GetComponentInChildren<Text>();
                 TMPro.TextMeshProUGUI label = each.GetComponentInChildren<TMPro.TextMeshProUGUI>();
                 if ((text != null && text.text == name) || (label != null && label.text == name)) return button;
             }
             return null;
+        }
+
+        /// <summary>
+        /// False when a CanvasGroup on the object or above it has interactable off, as Unity's UI takes no click there.
+        /// </summary>
+        static bool Interactable(Transform each) {
+            for (; each != null; each = each.parent) {
+                CanvasGroup group = each.GetComponent<CanvasGroup>();
+                if (group != null && !group.interactable) return false;
+            }
+            return true;
         }
     }
 }

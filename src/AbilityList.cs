@@ -33,15 +33,15 @@ public class AbilityList : ScriptableObject
     }
     set
     {
-      // Setting null removes; setting an ability adds it under its own name, never replacing one
+      // Setting null removes; setting an ability adds it under the given name, never replacing one
       // already there.
       if (list.ContainsKey(name) && value == null)
       {
         list.Remove(name);
       }
-      else if (value != null && !list.ContainsKey(value.name))
+      else if (value != null && !list.ContainsKey(name))
       {
-        list.Add(value.name, value);
+        list.Add(name, value);
       }
     }
   }

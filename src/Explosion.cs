@@ -43,7 +43,8 @@ public class Explosion : MonoBehaviour
 					character.Audio.PlayOneShot(earRing, GameController.MasterVolume * GameController.SFXVolume);
 				}
 
-				linkedScenario.Trigger(null);
+				if (linkedScenario != null)
+					linkedScenario.Trigger(null);
 
 				GetComponent<ParticleSystem>().Play();
 				nihilBanner.Stop();

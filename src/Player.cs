@@ -186,16 +186,14 @@ public class Player : Character
       // Picks the enemy nearest the cursor in screen pixels.
       float dist = Vector2.Distance(Camera.main.WorldToScreenPoint(enemy.transform.position), Input.mousePosition);
 
-      // Zero marks no pick yet, so an enemy exactly under the cursor is not kept and can leave no
-      // lock.
-      if (smallestDistance == 0 || dist < smallestDistance)
+      if (closestEnemy == null || dist < smallestDistance)
       {
         closestEnemy = enemy;
         smallestDistance = dist;
       }
     };
 
-    if (smallestDistance == 0)
+    if (closestEnemy == null)
     {
       return;
     };

@@ -38,7 +38,7 @@ public class Scenario : MonoBehaviour
         }
         for (int i = 0; i < linkedCharacters.Count; i++)
         {
-          Destroy(linkedCharacters[i]);
+          Destroy(linkedCharacters[i].gameObject);
         }
         Destroy(gameObject);
         return;

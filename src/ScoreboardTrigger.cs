@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Any Character shows the scoreboard, not only the player. Any Character leaving hides it, even if
-/// another is still inside.
+/// Shows the scoreboard while the player stands inside.
 /// </summary>
 public class ScoreboardTrigger : MonoBehaviour
 {
@@ -15,16 +14,14 @@ public class ScoreboardTrigger : MonoBehaviour
 
   private void OnTriggerEnter2D(Collider2D other)
   {
-    Character character = other.GetComponent<Character>();
-    if (character == null) return;
+    if (other.GetComponent<Player>() == null) return;
 
     GAME.Ui.DisplayScoreboard(true);
   }
 
   private void OnTriggerExit2D(Collider2D other)
   {
-    Character character = other.GetComponent<Character>();
-    if (character == null) return;
+    if (other.GetComponent<Player>() == null) return;
 
     GAME.Ui.DisplayScoreboard(false);
   }

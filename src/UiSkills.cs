@@ -133,7 +133,7 @@ public class UiSkills : UiElement
 
         //Add the ability.
         GAME.Audio.PlayOneShot(positiveFeedback, GameController.MasterVolume * GameController.SFXVolume);
-        player.Ability.abilityList[selectedAbility.name] = selectedAbility;
+        player.Ability.abilityList[selectedAbility.name] = Instantiate(selectedAbility);
         selectedAbilityElement.ChangeColor(owned);
 
         // Points are taken only after every check passes, so this never leaves the balance below

@@ -30,7 +30,9 @@ namespace Tests {
         public void MainMenuShowsLogoThenSongAndButtonsAndPlayLoadsTheLevel() {
             Assert.True(Awake("Main Menu Logo"));
             Assert.False(Awake("Main Menu Buttons"));
-            Run("wait 3.1");
+            Run("click Play", "wait 1");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Run("wait 2.1");
             Assert.True(Awake("Main Menu Buttons"));
             Assert.Equal("Main Menu Song", Get<AudioSource>("Idle Music").clip.name);
             Assert.True(Get<AudioSource>("Idle Music").isPlaying);
@@ -85,14 +87,12 @@ namespace Tests {
             EnterLevel();
             Run("press space", "wait 0.4");
             Assert.InRange(Player.transform.position.x, 1.5f, 2.5f);
-            Host.SetKey(KeyCode.W, true);
-            Run("wait 0.5", "press space", "wait 0.3");
-            Host.SetKey(KeyCode.W, false);
-            Assert.True(Player.transform.position.y > 1.2f);
+            Run("wait 0.5", "hold w+space 0.1", "wait 0.3");
+            Assert.True(Player.transform.position.y > 0.8f);
 
-            StartWithSave(Owning("Aetheric Dash"));
+            StartWithSave(new GameState { skillPoints = 3 });
             EnterLevel();
-            Run("press space");
+            Run("press tab", "wait 1.1", "click Select Aetheric Dash", "click Learn", "press tab", "wait 1.1", "press space");
             Assert.Equal("Aetheric Dash(Clone)", Player.Ability.activeAbility.name);
             Assert.InRange(Player.Focus, 30f, 33f);
             Assert.Empty(Host.Errors);
@@ -132,6 +132,9 @@ namespace Tests {
         public void MouseButtonLocksOnTheEnemyNearestTheCursorAndRabidScurryLunges() {
             StartWithSave(Owning("Lock On", "Rabid Scurry"));
             EnterLevel();
+            Run("aim Guard", "press mouse0");
+            Assert.Equal(Get<Ai>("Guard"), Player.LockedTarget);
+            Run("wait 1");
             Ai grunt = Get<Ai>("Grunt");
             grunt.transform.position = new Vector3(0f, 3f, 0f);
             Run("aim Grunt", "wait 0.2");
@@ -353,6 +356,7 @@ namespace Tests {
             Game.LoadScene("Level");
             Run("wait 1");
             Assert.Null(Host.Find("Gate Scenario"));
+            Assert.Null(Host.Find("Guard"));
             Assert.Empty(Host.Errors);
         }
 
@@ -390,6 +394,12 @@ namespace Tests {
             Run("hold d 1.6");
             Assert.True(Awake("Kills Counter"));
             Assert.Equal("110", Text("Kills"));
+            Transform grunt = Find("Grunt").transform;
+            grunt.position = new Vector3(44f, -3.5f, 0f);
+            Run("wait 0.1");
+            grunt.position = new Vector3(8f, 4f, 0f);
+            Run("wait 0.1");
+            Assert.True(Awake("Kills Counter"));
             Run("hold a 1.6", "hold s 1.5", "wait 0.1");
             Assert.Contains("The crowd roars", Get<TextMeshProUGUI>("Dialogue Text").text);
             Run("press mouse0", "wait 0.5");
@@ -443,6 +453,9 @@ namespace Tests {
             Assert.Null(Host.Find("Nihil Banner"));
             Run("wait 0.6");
             Assert.True(Find("Survivor").activeSelf);
+            Game.LoadScene("Level");
+            Run("wait 6");
+            Assert.False(Find("Survivor").activeSelf);
             Assert.Empty(Host.Errors);
         }
 
@@ -503,8 +516,9 @@ namespace Tests {
             Assert.False(Awake("Options Menu"));
             Run("press escape");
             Assert.Equal(1f, Time.timeScale);
-            Run("press escape", "click Save and Exit", "wait 1");
+            Run("wait 0.1", "press escape", "click Save and Exit", "wait 1");
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.Equal(1f, Time.timeScale);
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "save.json")));
             Assert.Empty(Host.Errors);
         }

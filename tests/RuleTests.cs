@@ -301,8 +301,9 @@ namespace Tests {
             list["Dash"] = null;
             Assert.Null(list["Dash"]);
             Assert.False(Player.Ability.HasAbility("Dash"));
-            list["any"] = UnityEngine.Object.Instantiate(Assets.Abilities["Dash"]);
+            list["Dash"] = UnityEngine.Object.Instantiate(Assets.Abilities["Dash"]);
             Assert.True(Player.Ability.HasAbility("Dash"));
+            Assert.Contains("Dash", list.GetAllNamesFromAbilities());
 
             AbilityList enemies = Get<Ai>("Grunt").Ability.abilityList;
             Assert.Equal(new[] { "Attacking 1", "Attacking 2" }, enemies.GetAllNamesFromAbilities());
