@@ -40,6 +40,7 @@ public class Ability : ScriptableObject
   /// </summary>
   private TimerFactory.Timer slowdownTimer;
   private float slowdownTimerInitialFactor;
+  private float slowdownTimerDuration;
   private Effect durationEffectReference;
   private GameObject abilityObjectReference;
 
@@ -85,6 +86,7 @@ public class Ability : ScriptableObject
     _duration = _duration == (float)0 ? this.duration : _duration;
     slowdownTimerInitialFactor = initialFactor;
     // A running timer is left alone, so a repeat slow-time while one is in progress is ignored.
+    if (TimerFactory.IsFinished(slowdownTimer)) slowdownTimerDuration = _duration;
     if (slowdownTimer != null && slowdownTimer.IsFinished())
     {
       slowdownTimer.Revive(_duration);
@@ -97,7 +99,7 @@ public class Ability : ScriptableObject
         Time.fixedDeltaTime = 0.02f;
       }, () =>
       {
-        Time.timeScale += (1f / _duration) * Time.unscaledDeltaTime;
+        Time.timeScale += (1f / this.slowdownTimerDuration) * Time.unscaledDeltaTime;
         // Physics steps follow the time scale so physics matches the slowed time.
         Time.fixedDeltaTime = Time.timeScale * 0.02f;
       }, 0.1f, () =>

@@ -142,7 +142,7 @@ public class Ai : Character {
     }
 
     /// <summary>
-    /// sorts potential targets into highest and lowest distances away from the enemy
+    /// sorts potential targets from the lowest to the highest distance away from the enemy
     /// </summary>
     /// <param name="x"></param>
     /// <param name="y"></param>
@@ -164,8 +164,8 @@ public class Ai : Character {
         }
 
         // evaluate distance away from the enemy
-        int retval = Vector2.Distance(y.transform.position, this.transform.position).CompareTo(
-            Vector2.Distance(x.transform.position, this.transform.position)
+        int retval = Vector2.Distance(x.transform.position, this.transform.position).CompareTo(
+            Vector2.Distance(y.transform.position, this.transform.position)
         );
 
         return retval;

@@ -77,7 +77,7 @@ public class AttackTrigger : MonoBehaviour {
         }
         // Blacklisted targets are released on exit only for multi-hit abilities, so they can be
         // struck again on re-entry. For other abilities they stay blacklisted.
-        if(character.Ability.activeAbility.allowSeveralHits == false) {
+        if(character.Ability.activeAbility == null || character.Ability.activeAbility.allowSeveralHits == false) {
             return;
         }
         blacklist.Remove(otherChar.name);

@@ -155,7 +155,7 @@ public class CharacterAbility : MonoBehaviour
       CreateAttackTelegraph(attackDelay);
       abilityUseDelayTimer = GAME.TimerFactory.Create(name + " AbilityUseDelay", attackDelay, () =>
       {
-        UseAbility(abName, true);
+        UseAbility(abName, true, toggleTo);
       }); // Dealy then use
       timerCounter++;
       return true;

@@ -31,8 +31,8 @@ public class DialogueController : MonoBehaviour
 
     [SerializeField] AudioClip speechSound;
 
-    [SerializeField] Color playerColour = new Color(0, 169, 120);
-    [SerializeField] Color enemyColour = new Color(169, 0, 80);
+    [SerializeField] Color playerColour = new Color(0, 169 / 255f, 120 / 255f);
+    [SerializeField] Color enemyColour = new Color(169 / 255f, 0, 80 / 255f);
 
     [SerializeField] Shadow speakerTextShadow;
     [SerializeField] TextMeshProUGUI dialogueText;
@@ -91,6 +91,7 @@ public class DialogueController : MonoBehaviour
     {
         // One character appears per step. A 40-character line at 0.02 s takes about 0.8 s, and
         // choices at modifier 0.5 take half that.
+        text.ForceMeshUpdate();
         int totalVisible = text.textInfo.characterCount;
         int counter = 0;
 
@@ -125,7 +126,7 @@ public class DialogueController : MonoBehaviour
             string currentText = story.Continue().Trim();
             // Text before the colon is the speaker. A line with no colon shows under "Me..." in a
             // fixed colour.
-            string[] currentArray = currentText.Split(':');
+            string[] currentArray = currentText.Split(new char[] { ':' }, 2);
             if (currentArray.Length == 1)
             {
                 speakerText.text = "Me...";

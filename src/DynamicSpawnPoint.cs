@@ -61,7 +61,8 @@ public class DynamicSpawnPoint : MonoBehaviour
     {
         allowSpawn = false;
         int spawnedNumber = 0;
-        for (int i = 0; i < UnityEngine.Random.Range(amountLower, amountHigher); i++)
+        int amount = UnityEngine.Random.Range(amountLower, amountHigher);
+        for (int i = 0; i < amount; i++)
         {
             // The x offset flips sign on each spawn and y steps by the spawn index. With 0.25 that
             // gives (x+0.25, y), (x-0.25, y-0.25), (x+0.25, y+0.5). The sign also carries over

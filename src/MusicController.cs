@@ -64,8 +64,9 @@ public class MusicController : MonoBehaviour
   }
 
   /// <summary>
-  /// The first call picks a random group and starts a timer for its idle plus combat length. The
-  /// timer only sets a flag, so the group actually changes on a later PlayCombat or PlayIdle call.
+  /// The first call picks a random group, and it and each later pick start a timer for the group's
+  /// idle plus combat length. The timer only sets a flag, so the group actually changes on a later
+  /// PlayCombat or PlayIdle call.
   /// </summary>
   private void CheckForTransition()
   {
@@ -81,13 +82,18 @@ public class MusicController : MonoBehaviour
 
     if (shouldTransition)
     {
-      // The current group is taken out of the draw so the next pick differs from it. It is then
-      // re-added at the end of the list.
+      // The current group is taken out of the draw so the next pick differs from it, unless it is
+      // the only one. It is then re-added at the end of the list.
       songGroups.Remove(activeSongGroup);
       SongGroup lastActiveSongGroup = activeSongGroup;
-      activeSongGroup = songGroups[Random.Range(0, songGroups.Count)];
+      activeSongGroup = songGroups.Count > 0 ? songGroups[Random.Range(0, songGroups.Count)] : lastActiveSongGroup;
       songGroups.Add(lastActiveSongGroup);
       shouldTransition = false;
+      activeSongGroup.Duration = activeSongGroup.IdleSong.length + activeSongGroup.CombatSong.length;
+      Game.TimerFactory.CreateQueueable("MusicController ActiveSongGroup", activeSongGroup.Duration, delegate
+      {
+        shouldTransition = true;
+      });
     }
   }
 
@@ -109,10 +115,10 @@ public class MusicController : MonoBehaviour
       idlePlayer.Pause();
     }, delegate
     {
-      // Linear fade, for example volume 1 over 0.75 s gives 1.33 per second. The idle position is
-      // saved every tick so the idle song can resume later.
+      // Linear fade, for example volume 1 over 0.75 s gives 1.33 per second. While the group's idle
+      // song plays, its position is saved every tick so it can resume later.
       idlePlayer.volume -= volume / transitionTime * Time.unscaledDeltaTime;
-      activeSongGroup.IdleSongTime = idlePlayer.time;
+      if (idlePlayer.clip == activeSongGroup.IdleSong) activeSongGroup.IdleSongTime = idlePlayer.time;
     });
 
     combatPlayer.time = activeSongGroup.CombatSongTime;
@@ -155,7 +161,7 @@ public class MusicController : MonoBehaviour
     }, delegate
     {
       combatPlayer.volume -= volume / transitionTime / 6 * Time.unscaledDeltaTime;
-      activeSongGroup.CombatSongTime = combatPlayer.time;
+      if (combatPlayer.clip == activeSongGroup.CombatSong) activeSongGroup.CombatSongTime = combatPlayer.time;
     });
 
     // Custom clips always start from the beginning. The group's idle song resumes from its saved

@@ -10,10 +10,7 @@ public class StatElementUI : MonoBehaviour {
 	[SerializeField] Text grade, skillPointRequirement;
 	[SerializeField] bool damage, speed, range;
 	[SerializeField] Image[] capsules = new Image[4];
-	/// <summary>
-	/// Color takes components from 0 to 1, so these values are above that range.
-	/// </summary>
-	[SerializeField] Color attained = new Color(209f, 138f, 83f);
+	[SerializeField] Color attained = new Color(209f / 255f, 138f / 255f, 83f / 255f);
 	int numberBought;
 	GameController game;
 	GameState gameState;

@@ -190,7 +190,7 @@ public class TimerFactory : MonoBehaviour
 
   public Timer CreateQueueable(string id, float duration, System.Action onEnd, System.Action onIteration = null, float delay = 0, System.Action onDelayEnd = null)
   {
-    if (!activeTimers.ContainsKey(id))
+    if (!activeTimers.ContainsKey(id) && !activeTimers.ContainsKey($"{id} DelayTimer"))
     {
       return Create(id, duration, onEnd, onIteration, delay, onDelayEnd);
     }
@@ -198,7 +198,7 @@ public class TimerFactory : MonoBehaviour
     // null.
     for (int i = 2; i < 28; i++)
     {
-      if (!activeTimers.ContainsKey(id + i))
+      if (!activeTimers.ContainsKey(id + i) && !activeTimers.ContainsKey($"{id + i} DelayTimer"))
       {
         return Create(id + i, duration, onEnd, onIteration, delay, onDelayEnd);
       }

@@ -22,7 +22,7 @@ public class UiFadeSprite : UiElement
     public override void TransitionStart(bool goingToSleep)
     {
         if (goingToSleep)
-            ChangeAlpha(255);
+            ChangeAlpha(1);
         else
             ChangeAlpha(0);
     }
@@ -32,9 +32,9 @@ public class UiFadeSprite : UiElement
         // The 1.5 factor makes the Lerp reach its end at two thirds of duration: with 0.6 s, the
         // fade finishes at 0.4 s.
         if (goingToSleep)
-            ChangeAlpha(Mathf.Lerp(255, 0, elapsedTime / duration * 1.5f));
+            ChangeAlpha(Mathf.Lerp(1, 0, elapsedTime / duration * 1.5f));
         else
-            ChangeAlpha(Mathf.Lerp(0, 255, elapsedTime / duration * 1.5f));
+            ChangeAlpha(Mathf.Lerp(0, 1, elapsedTime / duration * 1.5f));
     }
 
     public override void TransitionEnd(bool goingToSleep)
@@ -42,6 +42,6 @@ public class UiFadeSprite : UiElement
         if (goingToSleep)
             ChangeAlpha(0);
         else
-            ChangeAlpha(255);
+            ChangeAlpha(1);
     }
 }

@@ -19,10 +19,10 @@ public class UiSkills : UiElement
     [SerializeField] Image learn;
 
     //Colours to represent the current selection.
-    [SerializeField] Color unpurchaseable = new Color(255, 0, 0, 255);
-    [SerializeField] Color purchaseable = new Color(0, 0, 255, 255);
-    [SerializeField] Color owned = new Color(0, 255, 0, 255);
-    [SerializeField] Color selected = new Color(135, 0, 135, 255);
+    [SerializeField] Color unpurchaseable = new Color(1, 0, 0, 1);
+    [SerializeField] Color purchaseable = new Color(0, 0, 1, 1);
+    [SerializeField] Color owned = new Color(0, 1, 0, 1);
+    [SerializeField] Color selected = new Color(135 / 255f, 0, 135 / 255f, 1);
 
     private Player player;
 

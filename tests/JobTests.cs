@@ -265,13 +265,13 @@ namespace Tests {
             Run("click Learn");
             Assert.False(Player.Ability.HasAbility("Rabid Scurry"));
             Run("click Select Lock On");
-            Assert.Equal(new Color(135, 0, 135, 255), Colour("Lock On Card"));
-            Assert.Equal(new Color(255, 0, 0, 255), Colour("Rabid Scurry Card"));
-            Assert.Equal(new Color(0, 0, 255, 255), Colour("Third Degree Card"));
+            Assert.Equal(new Color(135 / 255f, 0, 135 / 255f, 1), Colour("Lock On Card"));
+            Assert.Equal(new Color(1, 0, 0, 1), Colour("Rabid Scurry Card"));
+            Assert.Equal(new Color(0, 0, 1, 1), Colour("Third Degree Card"));
             Run("click Learn");
             Assert.True(Player.Ability.HasAbility("Lock On"));
             Assert.Equal(2, Player.Ability.skillPoints);
-            Assert.Equal(new Color(0, 255, 0, 255), Colour("Lock On Card"));
+            Assert.Equal(new Color(0, 1, 0, 1), Colour("Lock On Card"));
             Run("press tab", "wait 1.1", "aim Grunt");
             Host.SetKey(KeyCode.Mouse0, true);
             Run("wait 0.1");
@@ -287,7 +287,7 @@ namespace Tests {
             Assert.Equal(1.1f, Player.Damage);
             Assert.Equal("C", Text("Damage Grade"));
             Assert.Equal("+16", Text("Damage Cost"));
-            Assert.Equal(new Color(209f, 138f, 83f), Colour("Damage Capsule 1"));
+            Assert.Equal(new Color(209f / 255f, 138f / 255f, 83f / 255f), Colour("Damage Capsule 1"));
             Run("click Buy Damage", "click Buy Damage");
             Assert.Equal(6, Player.Ability.skillPoints);
             Assert.Equal("B", Text("Damage Grade"));
@@ -313,6 +313,8 @@ namespace Tests {
             Assert.Equal("Vanguard", Text("Speaker Name"));
             Run("press mouse0", "wait 0.1", "press mouse0", "wait 0.6");
             Assert.Equal(2, Host.SceneObjects.Count(each => each.name == "Choice(Clone)"));
+            Assert.All(Host.SceneObjects.Where(each => each.name == "Choice Text").Select(each => each.GetComponent<TextMeshProUGUI>()),
+                choice => Assert.Equal(choice.text.Length, choice.maxVisibleCharacters));
             Run("click I am lost.", "wait 0.1");
             Assert.Contains("I am lost, to be honest.", Get<TextMeshProUGUI>("Dialogue Text").text);
             Run("press mouse0", "wait 0.1", "press mouse0", "wait 0.1");
@@ -390,8 +392,10 @@ namespace Tests {
             Assert.False(Game.IsArena());
             Assert.True(Get<BoxCollider2D>("Arena Barrier").isTrigger);
             Assert.True(Awake("Arena Arrow"));
+            Assert.InRange(Get<SpriteRenderer>("Arena Arrow").color.a, 0.01f, 0.99f);
             Assert.False(Awake("Wave Overview"));
             Run("hold d 1.6");
+            Assert.Equal(1f, Get<SpriteRenderer>("Arena Arrow").color.a);
             Assert.True(Awake("Kills Counter"));
             Assert.Equal("110", Text("Kills"));
             Transform grunt = Find("Grunt").transform;
@@ -479,7 +483,13 @@ namespace Tests {
             Run("wait 80");
             Ai professional = Object.Instantiate(Assets.Enemies["Professional"], new Vector3(0f, 4f, 0f), Quaternion.identity).GetComponent<Ai>();
             Run("wait 1");
-            Assert.NotEqual(firstSong, combat.clip.name);
+            string secondSong = combat.clip.name;
+            Assert.NotEqual(firstSong, secondSong);
+            professional.Kill(Player);
+            Run("wait 85");
+            Object.Instantiate(Assets.Enemies["Solid"], new Vector3(0f, 4f, 0f), Quaternion.identity);
+            Run("wait 1");
+            Assert.NotEqual(secondSong, combat.clip.name);
             Run("press escape", "click Options", "slide Music Volume 0.5");
             Assert.Equal(0.5f, combat.volume);
             Assert.Empty(Host.Errors);

@@ -96,6 +96,12 @@ namespace Tests {
             Assert.False(droppedEnded);
             Host.Wait(0.5f);
             Assert.False(droppedEnded);
+
+            int queuedEnds = 0;
+            timers.CreateQueueable("w", 0.3f, () => queuedEnds++, null, 0.2f);
+            Assert.Equal("w2 DelayTimer", timers.CreateQueueable("w", 0.3f, () => queuedEnds++, null, 0.2f).id);
+            Host.Wait(0.6f);
+            Assert.Equal(2, queuedEnds);
             Assert.Empty(Host.Errors);
         }
     }
@@ -175,6 +181,12 @@ namespace Tests {
             Assert.Same(abilities.abilityList["Attacking 1"], abilities.activeAbility);
             Assert.False(abilities.IsReadyingAttack());
             Assert.Empty(grunt.VisualEffects);
+
+            Assert.True(Until(() => abilities.activeAbility == null, 1f));
+            abilities.abilityList["Shield"] = UnityEngine.Object.Instantiate(Assets.Abilities["Shield"]);
+            Assert.True(grunt.Shield());
+            Host.Wait(abilities.attackDelay + 0.05f);
+            Assert.Same(abilities.abilityList["Shield"], abilities.activeAbility);
             Assert.Empty(Host.Errors);
         }
     }
@@ -467,6 +479,22 @@ namespace Tests {
             Assert.True(Player.Ability.HasAbility("Lock On"));
             Assert.Equal(7, Player.Ability.skillPoints);
             Assert.True(Game.ShouldSpawnPrefab(Assets.Enemies["Juggernaught"]));
+            Assert.Empty(Host.Errors);
+        }
+    }
+
+    public class RuleMusicTests : GameTest {
+
+        [Fact] // with one song group, its rotation picks the same group again
+        public void OneSongGroupRotatesOntoItself() {
+            EnterLevel();
+            MusicController music = Game.Music;
+            SongGroup only = (SongGroup)typeof(MusicController).GetField("activeSongGroup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(music);
+            music.Set("songGroups", new List<SongGroup> { only });
+            Run("wait 81");
+            Get<Ai>("Grunt").transform.position = new Vector3(0f, 4f, 0f);
+            Run("wait 1");
+            Assert.Same(only.CombatSong, Get<AudioSource>("Combat Music").clip);
             Assert.Empty(Host.Errors);
         }
     }

@@ -179,6 +179,9 @@ public static partial class Host {
             Message("Update");
             Message("LateUpdate");
             RunCoroutines();
+            foreach (var g in Live(true))
+                foreach (var c in g.comps)
+                    if (c is TMPro.TextMeshProUGUI text && text.enabled) text.ForceMeshUpdate();
             RunDestroys();
             var load = pendingLoad;
             pendingLoad = null;

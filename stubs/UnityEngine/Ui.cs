@@ -96,6 +96,8 @@ namespace TMPro {
         public string text = "";
         public Color color = Color.white;
         public int maxVisibleCharacters = 99999;
-        public TMP_TextInfo textInfo => new TMP_TextInfo { characterCount = tags.Replace(text ?? "", "").Length };
+        /// <summary>Counted when the mesh is built: at the end of each frame, or by ForceMeshUpdate.</summary>
+        public TMP_TextInfo textInfo { get; } = new TMP_TextInfo();
+        public void ForceMeshUpdate() => textInfo.characterCount = tags.Replace(text ?? "", "").Length;
     }
 }
