@@ -69,7 +69,7 @@ namespace Tests {
             Assert.Empty(Host.Errors);
         }
 
-        [Fact] // queueable ids run id, id2 .. id27 then null; a delay is its own "id DelayTimer"
+        [Fact] // queueable ids run id, id2 .. id27 then null; a delay is its own "id DelayTimer", which keeps a queued id taken
         public void QueueableNamesAndDelayTimers() {
             TimerFactory timers = Game.TimerFactory;
             List<string> ids = new List<string>();
@@ -164,7 +164,7 @@ namespace Tests {
             Assert.Empty(Host.Errors);
         }
 
-        [Fact] // an AI's first call only telegraphs; the ability fires after attackDelay
+        [Fact] // an AI's first call only telegraphs; the ability, a toggle too, fires after attackDelay
         public void AiWindsUpBeforeTheAbility() {
             EnterLevel();
             Ai grunt = Get<Ai>("Grunt");
