@@ -108,7 +108,7 @@ public class Ability : ScriptableObject
         // call.
         Time.timeScale = this.slowdownTimerInitialFactor;
       });
-    };
+    }
   }
 
   protected void ConstantForce(GameController GAME, Character aggressor, float duration, float force)
@@ -150,7 +150,7 @@ public class Ability : ScriptableObject
       // Must follow Play, as it sets speed on both the character and the newly spawned object's
       // animators.
       aggressor.Ability.configureAnimatorSpeed();
-    };
+    }
 
     aggressor.Audio.PlayOneShot(onUse, onUseModifier * GameController.MasterVolume * GameController.SFXVolume);
     aggressor.Body.AddRelativeForce(Vector2.up * this.operatingForce * aggressor.calculateTimeBypassMod());

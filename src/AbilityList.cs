@@ -24,11 +24,11 @@ public class AbilityList : ScriptableObject
       if (list.ContainsKey(name))
       {
         return list[name];
-      };
+      }
       if (list.ContainsKey(name + "(Clone)"))
       {
         return list[name + "(Clone)"];
-      };
+      }
       return null;
     }
     set
@@ -57,7 +57,7 @@ public class AbilityList : ScriptableObject
       foreach (Ability ability in objs)
       {
         library.Add(ability.name, ability);
-      };
+      }
     }
 
     if (baseRawList != null)
@@ -66,7 +66,7 @@ public class AbilityList : ScriptableObject
       {
         // Add throws if a name is in both the base list and this list.
         list.Add(ab.name, Instantiate(ab));
-      };
+      }
     }
 
     foreach (Ability ab in rawList)
@@ -104,10 +104,10 @@ public class AbilityList : ScriptableObject
         if (list.ContainsKey(ab.name))
                 {
                     continue;
-                };
+                }
 
         list.Add(ab.name, Instantiate(ab));
-      };
+      }
     }
 
     foreach (Ability ab in rawList)
@@ -115,7 +115,7 @@ public class AbilityList : ScriptableObject
       if (list.ContainsKey(ab.name))
       {
         continue;
-      };
+      }
 
       list.Add(ab.name, Instantiate(ab));
     }

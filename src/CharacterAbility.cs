@@ -52,7 +52,7 @@ public class CharacterAbility : MonoBehaviour
       else
       {
         attackDelay = Random.Range(attackDelayLower, attackDelayUpper);
-      };
+      }
     }
     else
     {
@@ -66,7 +66,7 @@ public class CharacterAbility : MonoBehaviour
       }
 
       skillPoints = GAME.gameState.skillPoints;
-    };
+    }
   }
 
   public bool UseAbility(string abName, bool delayFinished = false, bool toggleTo = false)
@@ -124,12 +124,12 @@ public class CharacterAbility : MonoBehaviour
         return;
       });
       return true;
-    };
+    }
 
     if (cooldown > 0)
     {
       return false;
-    };
+    }
 
 
     if (character.interacting)
@@ -140,13 +140,13 @@ public class CharacterAbility : MonoBehaviour
     if (busy)
     {
       return false;
-    };
+    }
 
     // While a windup is pending, only the timer's own callback (delayFinished true) may go on.
     if (!TimerFactory.IsFinished(abilityUseDelayTimer) && delayFinished == false)
     {
       return false;
-    };
+    }
 
     // The first call starts a telegraph and a delay, and returns true even though the ability has
     // not fired yet; the timer calls back with delayFinished set.
@@ -159,7 +159,7 @@ public class CharacterAbility : MonoBehaviour
       }); // Dealy then use
       timerCounter++;
       return true;
-    };
+    }
 
     if (ability.AbilityObjectReference != null)
     {
@@ -185,7 +185,7 @@ public class CharacterAbility : MonoBehaviour
        {
          return;
        });
-      };
+      }
     }, () =>
     {
       cooldown -= Time.deltaTime;
@@ -299,7 +299,7 @@ public class CharacterAbility : MonoBehaviour
     if (!attackTelegraphReference.IsFinished())
     {
       attackTelegraphReference.Finish();
-    };
+    }
 
     Destroy(attackTelegraphReference);
   }
@@ -319,7 +319,7 @@ public class CharacterAbility : MonoBehaviour
     if (activeAbility.AbilityObjectReference != null)
     {
       activeAbility.AbilityObjectReference.GetComponent<Animator>().speed = calculatedSpeed;
-    };
+    }
   }
 
   public bool IsReadyingAttack()

@@ -45,7 +45,7 @@ public class Player : Character
     if (Health <= 33 && Health > 0 && damage > 0)
     {
       GAME.Ui.DisplayCriticalScreen();
-    };
+    }
 
     // Reads the attacker's active ability, so this overload expects a hit from an ability in use.
     mainCamera.KnockbackCamera((transform.position - aggressor.transform.position).normalized, aggressor.Ability.activeAbility.impactForce * 1.5f);
@@ -69,7 +69,7 @@ public class Player : Character
     if (Health <= 33 && Health > 0 && damage > 0)
     {
       GAME.Ui.DisplayCriticalScreen();
-    };
+    }
 
     mainCamera.KnockbackCamera((transform.position - source.position).normalized, 6000f);
 
@@ -105,7 +105,7 @@ public class Player : Character
     {
       inCombat = true;
       GAME.Music.PlayCombat();
-    };
+    }
   }
 
   public override void OnLeaveCombat(Character aggressor)
@@ -122,7 +122,7 @@ public class Player : Character
       inCombat = false;
 
       GAME.Music.PlayIdle(null);
-    };
+    }
   }
 
   public override void Heal(float amount)
@@ -131,7 +131,7 @@ public class Player : Character
     if (Health <= 33 && amount + Health > 33)
     {
       GAME.Ui.SleepCriticalScreen();
-    };
+    }
 
     base.Heal(amount);
 
@@ -148,7 +148,7 @@ public class Player : Character
     if (lockedTarget == (Character)null)
     {
       return false;
-    };
+    }
     return true;
   }
 
@@ -160,7 +160,7 @@ public class Player : Character
     if (lockedTarget == (Character)null)
     {
       return;
-    };
+    }
 
 
     lockedTarget = null;
@@ -175,7 +175,7 @@ public class Player : Character
     if (lockedTarget != (Character)null)
     {
       return;
-    };
+    }
 
     Character closestEnemy = null;
     float smallestDistance = 0f;
@@ -191,12 +191,12 @@ public class Player : Character
         closestEnemy = enemy;
         smallestDistance = dist;
       }
-    };
+    }
 
     if (closestEnemy == null)
     {
       return;
-    };
+    }
 
     lockedTarget = closestEnemy;
     lockOnEffectReference = Instantiate(lockOnEffect);

@@ -24,17 +24,17 @@ public class PlayerInput : MonoBehaviour
     if (Input.GetKeyDown(KeyCode.Tab))
     {
       _GAME.Ui.DisplaySkills();
-    };
+    }
 
     if (!player.alive)
     {
       return;
-    };
+    }
 
     if (player.interacting)
     {
       return;
-    };
+    }
 
     if (Input.GetButtonDown("Jump"))
     {
@@ -67,7 +67,7 @@ public class PlayerInput : MonoBehaviour
     else
     {
       player.Unshield();
-    };
+    }
 
     if (Input.GetKey(KeyCode.LeftShift))
     {
@@ -101,11 +101,11 @@ public class PlayerInput : MonoBehaviour
         player.Inflict(rabidScurry, 0, 1);
         // Activate Rabid Scurry
         player.RelativeKnockback(Vector2.up, Mathf.Min(1000f, 1000f * Vector2.Distance(player.transform.position, player.LockedTarget.transform.position)));
-      };
+      }
 
       // Only runs when Attack returned true, so an active ability is expected here.
       mainCamera.KnockbackCamera(rotation, player.Ability.activeAbility.operatingForce * 1.33f);
-    };
+    }
   }
 
   private void FixedUpdate()
@@ -113,19 +113,19 @@ public class PlayerInput : MonoBehaviour
     if (!player.alive)
     {
       return;
-    };
+    }
 
     Vector2 direction = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
     if (direction != Vector2.zero)
     {
       player.Move(direction, 1f);
-    };
+    }
 
     // The mouse steers facing only while no target is locked.
     if (!player.IsLockingOn())
     {
       player.Turn(Input.mousePosition, true, false);
-    };
+    }
   }
 
 }

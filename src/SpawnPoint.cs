@@ -70,7 +70,7 @@ public class SpawnPoint : MonoBehaviour
                 prefabAttempt += 1;
                 if (prefabAttempt > prefab.Count-1) prefabAttempt = 0;
                 prefabToUse = prefab[prefabAttempt];
-            };
+            }
 
             // Types are found by prefab name; any other name counts as a solid.
             if (prefabToUse.name == "Comboist")
@@ -88,7 +88,7 @@ public class SpawnPoint : MonoBehaviour
             else
             {
                 solidsNumber += 1;
-            };
+            }
 
             GameObject reference = Instantiate(prefabToUse, position, transform.rotation, transform);
             // The index suffix keeps names in one wave apart, which matters since cooldown timers
@@ -106,7 +106,7 @@ public class SpawnPoint : MonoBehaviour
                 offset = .25f;
             }
             solids++;
-        };
+        }
 
         GAME.Ui.UpdateFlashOverview(solidsNumber, comboistsNumber, professionalsNumber, juggernaughtsNumber);
     }

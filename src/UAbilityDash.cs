@@ -20,7 +20,7 @@ public class UAbilityDash : Ability
     else
     {
       aggressor.Body.AddRelativeForce(Vector2.up * impactForce * 2 * aggressor.calculateTimeBypassMod());
-    };
+    }
 
     // Copies are named with "(Clone)", so Aetheric Dash is found by that name; it costs 70 focus.
     if (this.name == "Aetheric Dash(Clone)")
