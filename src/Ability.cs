@@ -83,7 +83,7 @@ public class Ability : ScriptableObject
   /// </summary>
   protected void SlowTime(GameController GAME, float _duration = 0f, float initialFactor = 0.05f)
   {
-    _duration = _duration == (float)0 ? this.duration : _duration;
+    _duration = _duration == 0f ? this.duration : _duration;
     slowdownTimerInitialFactor = initialFactor;
     // A running timer is left alone, so a repeat slow-time while one is in progress is ignored.
     if (TimerFactory.IsFinished(slowdownTimer)) slowdownTimerDuration = _duration;
@@ -164,14 +164,14 @@ public class Ability : ScriptableObject
 
   public virtual void OnEnd(Character aggressor, TimerFactory timerFactory)
   {
-    if (durationEffectReference != (Effect)null)
+    if (durationEffectReference != null)
     {
       durationEffectReference.Finish();
       Destroy(durationEffectReference);
       durationEffectReference = null;
     }
 
-    if (abilityObjectReference != (GameObject)null)
+    if (abilityObjectReference != null)
     {
             
       Destroy(abilityObjectReference);

@@ -862,7 +862,7 @@ public class Character : MonoBehaviour {
 
         // Each infliction works on its own copy, so the shared effect asset itself is never
         // changed.
-        Effect newEffect = Instantiate(effect) as Effect;
+        Effect newEffect = Instantiate(effect);
         newEffect.Inflict(GAME.TimerFactory, this, customDuration, customMagnitude);
         activeEffects[effect.name] = newEffect;
     }

@@ -45,7 +45,7 @@ public class CharacterAbility : MonoBehaviour
     {
       // Both bounds left at zero means none were set in the inspector, so a default windup range
       // of 0.35 to 0.55 seconds is used.
-      if (attackDelayLower == (float)0 && attackDelayUpper == (float)0)
+      if (attackDelayLower == 0f && attackDelayUpper == 0f)
       {
         attackDelay = Random.Range(0.35f, 0.55f);
       }
@@ -77,7 +77,7 @@ public class CharacterAbility : MonoBehaviour
       return false;
     }
 
-    if (character.stunned && ability.duration != (float)0)
+    if (character.stunned && ability.duration != 0f)
     {
       return false;
     }
@@ -116,7 +116,7 @@ public class CharacterAbility : MonoBehaviour
       return false;
     }
     // Zero-duration abilities fire at once and skip the busy, cooldown and windup checks below.
-    if (ability.duration == (float)0)
+    if (ability.duration == 0f)
     {
       ability.OnUse(character, GAME);
       GAME.TimerFactory.Create(name + " " + ability.name + " Cooldown", ability.cooldown, () =>
@@ -291,7 +291,7 @@ public class CharacterAbility : MonoBehaviour
 
   public void DestroyAttackTelegraph()
   {
-    if (attackTelegraphReference == (Effect)null)
+    if (attackTelegraphReference == null)
     {
       return;
     }

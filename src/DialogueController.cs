@@ -211,7 +211,7 @@ public class DialogueController : MonoBehaviour
 
     Button CreateChoiceView(string text)
     {
-        Button choice = Instantiate(buttonPrefab) as Button;
+        Button choice = Instantiate(buttonPrefab);
         // false keeps the prefab's local layout instead of keeping its world position under the
         // scroll view.
         choice.transform.SetParent(scrollView.transform, false);

@@ -29,7 +29,7 @@ public class Player : Character
   protected override void Update()
   {
     base.Update();
-    if (lockedTarget != (Character)null)
+    if (lockedTarget != null)
     {
       // While locked on, the player faces the target each frame instead of the mouse.
       Turn(lockedTarget.transform.position, false, false);
@@ -145,7 +145,7 @@ public class Player : Character
 
   public bool IsLockingOn()
   {
-    if (lockedTarget == (Character)null)
+    if (lockedTarget == null)
     {
       return false;
     }
@@ -157,7 +157,7 @@ public class Player : Character
     // Without the Lock On ability there is never a target, so both lock calls return early.
     if (!this.Ability.HasAbility("Lock On")) return;
 
-    if (lockedTarget == (Character)null)
+    if (lockedTarget == null)
     {
       return;
     }
@@ -172,7 +172,7 @@ public class Player : Character
   public void LockOnTarget()
   {
     if (!this.Ability.HasAbility("Lock On")) return;
-    if (lockedTarget != (Character)null)
+    if (lockedTarget != null)
     {
       return;
     }
@@ -182,7 +182,7 @@ public class Player : Character
 
     foreach (Character enemy in GAME.ActiveEnemies)
     {
-      if (enemy == (Character)null) continue;
+      if (enemy == null) continue;
       // Picks the enemy nearest the cursor in screen pixels.
       float dist = Vector2.Distance(Camera.main.WorldToScreenPoint(enemy.transform.position), Input.mousePosition);
 
