@@ -115,10 +115,7 @@ public class Ability : ScriptableObject
   {
     // A queueable timer keyed by the aggressor's name, pushing forward each tick for the given
     // duration.
-    GAME.TimerFactory.CreateQueueable(aggressor.name + "ConstantForce", duration, () =>
-    {
-      return;
-    }, () =>
+    GAME.TimerFactory.CreateQueueable(aggressor.name + "ConstantForce", duration, () => { }, () =>
     {
       aggressor.Body.AddRelativeForce(Vector2.up * force * Time.fixedDeltaTime * aggressor.calculateTimeBypassMod());
     });

@@ -78,8 +78,7 @@ public class AbilityList : ScriptableObject
 
   public List<string> GetAllNamesFromAbilities()
   {
-      List<string> names = new List<string>(list.Keys);
-      return names;
+      return new List<string>(list.Keys);
   }
 
   public void ReassembleWithNameList(List<string> nameList)

@@ -122,7 +122,7 @@ public class Ai : Character {
 
         // run some distance checks if not in horde mode
         if (!hordeMode) {
-            if (Vector3.Distance(player.transform.position, base.transform.position) <= sightRadius) {
+            if (Vector3.Distance(player.transform.position, transform.position) <= sightRadius) {
                 OnSight(player);
             }
         }
@@ -164,11 +164,9 @@ public class Ai : Character {
         }
 
         // evaluate distance away from the enemy
-        int retval = Vector2.Distance(x.transform.position, this.transform.position).CompareTo(
+        return Vector2.Distance(x.transform.position, this.transform.position).CompareTo(
             Vector2.Distance(y.transform.position, this.transform.position)
         );
-
-        return retval;
     }
 
     /// <summary>

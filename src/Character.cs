@@ -399,7 +399,7 @@ public class Character : MonoBehaviour {
 
         if (bypassChangesInTime == false) {
             // Focus regenerates at 100 per second unless the character bypasses time changes.
-            Focus += (100f * Time.deltaTime);
+            Focus += 100f * Time.deltaTime;
         }
     }
 
@@ -444,7 +444,7 @@ public class Character : MonoBehaviour {
 
         // Health is not clamped at zero. Kill runs only on the hit that first takes a living
         // character to zero or below.
-        Health -= (damage);
+        Health -= damage;
         if (Health <= 0f && this.alive == true) {
             Kill(source);
         }

@@ -119,10 +119,7 @@ public class CharacterAbility : MonoBehaviour
     if (ability.duration == 0f)
     {
       ability.OnUse(character, GAME);
-      GAME.TimerFactory.Create(name + " " + ability.name + " Cooldown", ability.cooldown, () =>
-      {
-        return;
-      });
+      GAME.TimerFactory.Create(name + " " + ability.name + " Cooldown", ability.cooldown, () => { });
       return true;
     }
 
@@ -181,10 +178,7 @@ public class CharacterAbility : MonoBehaviour
       ClearActiveAbility();
       if (ability.cooldown > 0)
       {
-        GAME.TimerFactory.Create(this.name + " " + ability.name + " Cooldown", ability.cooldown, () =>
-       {
-         return;
-       });
+        GAME.TimerFactory.Create(this.name + " " + ability.name + " Cooldown", ability.cooldown, () => { });
       }
     }, () =>
     {

@@ -32,7 +32,7 @@ public class Player : Character
     if (lockedTarget != null)
     {
       // While locked on, the player faces the target each frame instead of the mouse.
-      Turn(lockedTarget.transform.position, false, false);
+      Turn(lockedTarget.transform.position);
     }
   }
 
@@ -121,7 +121,7 @@ public class Player : Character
     {
       inCombat = false;
 
-      GAME.Music.PlayIdle(null);
+      GAME.Music.PlayIdle();
     }
   }
 

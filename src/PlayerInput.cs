@@ -98,7 +98,7 @@ public class PlayerInput : MonoBehaviour
     {
       if (player.IsLockingOn() && player.Ability.HasAbility("Rabid Scurry"))
       {
-        player.Inflict(rabidScurry, 0, 1);
+        player.Inflict(rabidScurry);
         // Activate Rabid Scurry
         player.RelativeKnockback(Vector2.up, Mathf.Min(1000f, 1000f * Vector2.Distance(player.transform.position, player.LockedTarget.transform.position)));
       }
@@ -118,13 +118,13 @@ public class PlayerInput : MonoBehaviour
     Vector2 direction = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
     if (direction != Vector2.zero)
     {
-      player.Move(direction, 1f);
+      player.Move(direction);
     }
 
     // The mouse steers facing only while no target is locked.
     if (!player.IsLockingOn())
     {
-      player.Turn(Input.mousePosition, true, false);
+      player.Turn(Input.mousePosition, true);
     }
   }
 

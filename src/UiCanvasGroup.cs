@@ -17,8 +17,8 @@ public class UiCanvasGroup : UiElement {
 			group.blocksRaycasts = false;
 		} else {
 			group.alpha = 0f;
-			group.interactable = shouldBlockRaycast ? true : false;
-			group.blocksRaycasts = shouldBlockRaycast ? true : false;
+			group.interactable = shouldBlockRaycast;
+			group.blocksRaycasts = shouldBlockRaycast;
 		}
 	}
 
@@ -39,8 +39,8 @@ public class UiCanvasGroup : UiElement {
 			group.blocksRaycasts = false;
 		} else {
 			group.alpha = 1f;
-			group.interactable = shouldBlockRaycast ? true : false;
-			group.blocksRaycasts = shouldBlockRaycast ? true : false;
+			group.interactable = shouldBlockRaycast;
+			group.blocksRaycasts = shouldBlockRaycast;
 		}
 	}
 }

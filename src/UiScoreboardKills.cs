@@ -11,7 +11,7 @@ public class UiScoreboardKills : UiElement
     /// </summary>
     public override void UpdateDisplay(int value)
     {
-        foreground.text = string.Empty + value + string.Empty;
-        background.text = string.Empty + value + string.Empty;
+        foreground.text = value.ToString();
+        background.text = value.ToString();
     }
 }

@@ -61,7 +61,7 @@ public class UiSkills : UiElement
 
     public Color EvaluateColor(Ability ability)
     {
-        bool canAfford = (player.Ability.skillPoints >= ability.pointsRequired) ? true : false;
+        bool canAfford = player.Ability.skillPoints >= ability.pointsRequired;
 
         // Owned beats everything else. Otherwise an ability is purchaseable when it is affordable
         // (5 points cover a cost of 5) and it either has no prerequisite or the prerequisite is
