@@ -60,7 +60,7 @@ public class Character : MonoBehaviour {
     /// the main movement speed of the character
     /// </summary>
     [SerializeField]
-    private float speed = 80f;
+    private float speed = baseSpeed;
 
     /// <summary>
     /// determines if this character is deceased or not
@@ -743,7 +743,7 @@ public class Character : MonoBehaviour {
 
         // A stun that lands while a short ability is active, one lasting 1/3s or less, counts as a
         // parry.
-        if (this.Ability.busy == true && this.Ability.activeAbility.duration <= 0.33333334f) {
+        if (this.Ability.busy == true && this.Ability.activeAbility.duration <= 1f / 3f) {
             duration *= this.Parry(aggressor, source);
         }
 

@@ -22,14 +22,14 @@ public class ProgressionMenuUI : UiElement {
 	/// </summary>
 	public override void TransitionStart(bool goingToSleep) {
 		if(goingToSleep) {
-			decoration1.transform.localPosition = new Vector3(-20.5f, 3f, 0f);
-			decoration2.transform.localPosition = new Vector3(-21.3f, 3.6f, 0f);
-			decoration3.transform.localPosition = new Vector3(-21.9f, 4.2f, 0f);
-			decoration4.transform.localPosition = new Vector3(-22.5f, 4.8f, 0f);
+			decoration1.transform.localPosition = decoration1DestinationAwake;
+			decoration2.transform.localPosition = decoration2DestinationAwake;
+			decoration3.transform.localPosition = decoration3DestinationAwake;
+			decoration4.transform.localPosition = decoration4DestinationAwake;
 			decoration5.transform.localPosition = new Vector3(-25f, 7f, 0f);
 			decoration6.transform.localPosition = new Vector3(-25f, 5.85f, 0f);
 			decoration7.transform.localPosition = new Vector3(-24f, 5.8f, 0f);
-			titlePlane.transform.localPosition = new Vector3(-1.9f, 5.6f, 0f);
+			titlePlane.transform.localPosition = titlePlaneDestinationAwake;
 			camelLayer.transform.localPosition = new Vector3(-16.3f, -20f, 0f);
 			blueLayer.transform.localPosition = new Vector3(-24f, 5.8f, 0f);
 		
@@ -154,14 +154,14 @@ public class ProgressionMenuUI : UiElement {
 			camelLayer.transform.localPosition = new Vector3(-1050f, -20f, 0f);
 			blueLayer.transform.localPosition = new Vector3(-1150f, 5.8f, 0f);
 		} else {
-			decoration1.transform.localPosition = new Vector3(-20.5f, 3f, 0f);
-			decoration2.transform.localPosition = new Vector3(-21.3f, 3.6f, 0f);
-			decoration3.transform.localPosition = new Vector3(-21.9f, 4.2f, 0f);
-			decoration4.transform.localPosition = new Vector3(-22.5f, 4.8f, 0f);
+			decoration1.transform.localPosition = decoration1DestinationAwake;
+			decoration2.transform.localPosition = decoration2DestinationAwake;
+			decoration3.transform.localPosition = decoration3DestinationAwake;
+			decoration4.transform.localPosition = decoration4DestinationAwake;
 			decoration5.transform.localPosition = new Vector3(-25f, 7f, 0f);
 			decoration6.transform.localPosition = new Vector3(-25f, 5.85f, 0f);
 			decoration7.transform.localPosition = new Vector3(-24f, 5.8f, 0f);
-			titlePlane.transform.localPosition = new Vector3(-1.9f, 5.6f, 0f);
+			titlePlane.transform.localPosition = titlePlaneDestinationAwake;
 			camelLayer.transform.localPosition = new Vector3(-16.3f, -20f, 0f);
 			blueLayer.transform.localPosition = new Vector3(-24f, 5.8f, 0f);
 		}
