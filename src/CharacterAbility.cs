@@ -153,7 +153,7 @@ public class CharacterAbility : MonoBehaviour
       abilityUseDelayTimer = GAME.TimerFactory.Create(name + " AbilityUseDelay", attackDelay, () =>
       {
         UseAbility(abName, true, toggleTo);
-      }); // Dealy then use
+      }); // Delay, then use
       timerCounter++;
       return true;
     }

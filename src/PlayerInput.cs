@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class PlayerInput : MonoBehaviour
 {
-  private GameController _GAME;
+  private GameController GAME;
   private Player player;
   private MainCamera mainCamera;
   [SerializeField]
@@ -10,7 +10,7 @@ public class PlayerInput : MonoBehaviour
 
   private void Start()
   {
-    _GAME = GameObject.FindWithTag("GameController").GetComponent<GameController>();
+    GAME = GameObject.FindWithTag("GameController").GetComponent<GameController>();
     player = GetComponent<Player>();
     mainCamera = Camera.main.GetComponent<MainCamera>();
   }
@@ -23,7 +23,7 @@ public class PlayerInput : MonoBehaviour
   {
     if (Input.GetKeyDown(KeyCode.Tab))
     {
-      _GAME.Ui.DisplaySkills();
+      GAME.Ui.DisplaySkills();
     }
 
     if (!player.alive)
@@ -86,7 +86,7 @@ public class PlayerInput : MonoBehaviour
 
     if (Input.GetButtonDown("Cancel"))
     {
-      _GAME.Ui.TogglePause();
+      GAME.Ui.TogglePause();
     }
   }
 

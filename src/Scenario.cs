@@ -148,7 +148,7 @@ public class Scenario : MonoBehaviour
     for (int i = 0; i < scenarioEvents.Count; i++)
     {
       // The index is copied so each retry delegate keeps its own event.
-      int x = i;
+      int eventIndex = i;
       // An event refuses while its dependency is incomplete, so it is retried every 0.25 s. Loop
       // is set after creation because the timer exists only once Create returns.
       if (!scenarioEvents[i].Act())
@@ -156,7 +156,7 @@ public class Scenario : MonoBehaviour
         TimerFactory.Timer eventQueuer = null;
         eventQueuer = game.TimerFactory.CreateAnonymous(0.25f, delegate
         {
-          if (scenarioEvents[x].Act())
+          if (scenarioEvents[eventIndex].Act())
           {
             // Loop is cleared first, otherwise Destroy would revive the timer.
             eventQueuer.Loop = false;

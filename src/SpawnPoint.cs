@@ -53,14 +53,14 @@ public class SpawnPoint : MonoBehaviour
         }
         spawnedObjects.Clear();
 
-        int solids = 0;
+        int spawnedNumber = 0;
         solidsNumber = 0;
         comboistsNumber = 0;
         professionalsNumber = 0;
         juggernaughtsNumber = 0;
         for (int i = 0; i < number; i++)
         {
-            Vector3 position = new Vector3(transform.position.x + offset, transform.position.y + solids * offset, 0);
+            Vector3 position = new Vector3(transform.position.x + offset, transform.position.y + spawnedNumber * offset, 0);
             int prefabAttempt = Random.Range(0, prefab.Count);
             GameObject prefabToUse = prefab[prefabAttempt];
             // Steps through the list from a random start until the game controller allows a
@@ -105,7 +105,7 @@ public class SpawnPoint : MonoBehaviour
             {
                 offset = .25f;
             }
-            solids++;
+            spawnedNumber++;
         }
 
         GAME.Ui.UpdateFlashOverview(solidsNumber, comboistsNumber, professionalsNumber, juggernaughtsNumber);

@@ -210,12 +210,12 @@ public class Ui : MonoBehaviour {
 		for(; counterPositionArray[i]; i++) { }
 		counterPositionArray[i] = true;
 
-		GameObject temp = Instantiate(statusCirclePrefab, hudCanvasObject.transform.position, Quaternion.identity, hudCanvasObject.transform);
-		temp.transform.position += new Vector3(15 * i, -10f);
-		temp.GetComponent<StatusCircleUI>().AddEffectReference(effect);
+		GameObject statusCircle = Instantiate(statusCirclePrefab, hudCanvasObject.transform.position, Quaternion.identity, hudCanvasObject.transform);
+		statusCircle.transform.position += new Vector3(15 * i, -10f);
+		statusCircle.GetComponent<StatusCircleUI>().AddEffectReference(effect);
 
 		UIGridElement ui = new UIGridElement {
-			uiObject = temp,
+			uiObject = statusCircle,
 			counterPosition = i
 		};
 

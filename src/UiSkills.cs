@@ -124,7 +124,7 @@ public class UiSkills : UiElement
             return;
         }
 
-        //Does we have the prerequisite?
+        //Do we have the prerequisite?
         if (selectedAbility.prerequisite != null && !player.Ability.HasAbility(selectedAbility.prerequisite))
         {
             GAME.Audio.PlayOneShot(negativeFeedback, GameController.MasterVolume * GameController.SFXVolume);
