@@ -73,11 +73,7 @@ public class MusicController : MonoBehaviour
     if (activeSongGroup == null)
     {
       activeSongGroup = songGroups[Random.Range(0, songGroups.Count)];
-      activeSongGroup.Duration = activeSongGroup.IdleSong.length + activeSongGroup.CombatSong.length;
-      Game.TimerFactory.CreateQueueable("MusicController ActiveSongGroup", activeSongGroup.Duration, delegate
-      {
-        shouldTransition = true;
-      });
+      StartSongGroupTimer();
     }
 
     if (shouldTransition)
@@ -89,12 +85,21 @@ public class MusicController : MonoBehaviour
       activeSongGroup = songGroups.Count > 0 ? songGroups[Random.Range(0, songGroups.Count)] : lastActiveSongGroup;
       songGroups.Add(lastActiveSongGroup);
       shouldTransition = false;
-      activeSongGroup.Duration = activeSongGroup.IdleSong.length + activeSongGroup.CombatSong.length;
-      Game.TimerFactory.CreateQueueable("MusicController ActiveSongGroup", activeSongGroup.Duration, delegate
-      {
-        shouldTransition = true;
-      });
+      StartSongGroupTimer();
     }
+  }
+
+  /// <summary>
+  /// Times the active group for its idle plus combat length; when the timer ends, the next
+  /// PlayCombat or PlayIdle call rotates to another group.
+  /// </summary>
+  private void StartSongGroupTimer()
+  {
+    activeSongGroup.Duration = activeSongGroup.IdleSong.length + activeSongGroup.CombatSong.length;
+    Game.TimerFactory.CreateQueueable("MusicController ActiveSongGroup", activeSongGroup.Duration, delegate
+    {
+      shouldTransition = true;
+    });
   }
 
   public void PlayMainMenuSong()
